@@ -1,0 +1,36 @@
+using System;
+
+
+
+using UnityEngine;
+
+
+
+public class Readme : ScriptableObject
+
+{
+
+    public Texture2D icon;
+
+    public string title;
+
+    public Section[] sections;
+
+    public bool loadedLayout;
+
+
+
+    /// <summary>
+    /// Serializable so sections are saved and edited inside the asset.
+    /// </summary>
+    [Serializable]
+
+    public class Section
+
+    {
+
+        public string heading, text, linkText, url;
+
+    }
+
+}

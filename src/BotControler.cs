@@ -122,9 +122,9 @@ public class BotControler : MonoBehaviour
         if (wanderTime <= 0)
         {
            wanderTime = Random.Range(wanderTmin, wanderTmax);
-           // The integer Range excludes its upper bound, so wanderDir is only -1 or 0 and a wander
-           // is never a right turn.
-           wanderDir = Random.Range(-1, 1);
+           // The integer Range excludes its upper bound, so wanderDir is -1, 0 or 1: left,
+           // straight or right.
+           wanderDir = Random.Range(-1, 2);
         }
 
        dirrection = wanderDir;

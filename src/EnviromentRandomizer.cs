@@ -36,12 +36,10 @@ public class EnviromentRandomizer : MonoBehaviour
         }
 
 
-        // The random amplitude is overwritten with 0 below, so waves stay flat; only length and
-        // speed vary.
+        // Amplitude, length and speed of the waves are all random.
         waves.amp = Random.Range(0f, 1f);
         waves.length = Random.Range(3, 15);
         waves.speed = Random.Range(.5f, 1f);
-        waves.amp = 0;
     }
 
     

@@ -9,8 +9,8 @@ public class Ram : MonoBehaviour
         floater floa = other.gameObject.GetComponent<floater>();
         if (floa != null)
         {
-            // Subtracting -0.5 adds 0.5, so a ram raises the floater's displacement.
-            floa.displacement -= -0.5f;
+            // A ram lowers the floater's displacement by 0.5.
+            floa.displacement -= 0.5f;
             Debug.Log("Bang");
         }
     }

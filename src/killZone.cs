@@ -19,8 +19,6 @@ public class killZone : MonoBehaviour
 
         {
 
-            PlayerDie.players--;
-
             collision.gameObject.GetComponent<PlayerDie>().die();
 
         }

@@ -107,7 +107,7 @@ public static class Program
             state.Append($"\nplayer {++number} ({boat.renderer.material?.name}) at {boat.transform.position}, heading {heading}, floaters {string.Join(" ", floaters)}, {(boat.gameObject.GetComponent<Shoot>().dead ? "dead" : "sailing")}");
         }
         foreach (var bot in Object.FindObjectsOfType<BotControler>()) state.Append($"\nbot at {bot.transform.position}");
-        return state.Append($"\ncannonballs {Object.FindObjectsOfType<CannonBall>().Length}, crates {Object.FindObjectsOfType<LootBox>().Length}, power-ups {Object.FindObjectsOfType<PowerUp>().Length}").ToString();
+        return state.Append($"\ncannonballs {Object.FindObjectsOfType<CannonBall>().Length}, crates {Object.FindObjectsOfType<LootBox>().Length}, power-ups at{string.Concat(Object.FindObjectsOfType<PowerUp>().Select(p => $" {p.transform.position}"))}").ToString();
     }
 
     static void Menu()

@@ -165,12 +165,7 @@ namespace UnityEngine
             int index = SceneManager.pending;
             if (index < 0) return;
             SceneManager.pending = -1;
-            foreach (var g in objects)
-            {
-                g.destroyed = true;
-                g.components.ForEach(c => c.destroyed = true);
-            }
-            objects.Clear();
+            objects.ToList().ForEach(Kill);
             routines.Clear();
             doomed.Clear();
             touching.Clear();

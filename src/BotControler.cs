@@ -63,13 +63,13 @@ public class BotControler : MonoBehaviour
             boost();
         }
 
-        checkFront();
-
         if(target == null)
         {
             // A destroyed target clears targetFound so the bot stops shooting at it.
             targetFound = false;
         }
+
+        checkFront();
 
     }
 
@@ -79,7 +79,7 @@ public class BotControler : MonoBehaviour
         boostCount = UnityEngine.Random.Range(5, chargeTime);
 
 
-        rb.AddForce(transform.right * Time.deltaTime * -BoostSpeed, ForceMode.Acceleration);
+        rb.AddForce(transform.right * Time.fixedDeltaTime * -BoostSpeed, ForceMode.Acceleration);
     }
 
     private void FixedUpdate()

@@ -55,8 +55,8 @@ public class BotShoot : MonoBehaviour
         var rb = gameObject.GetComponent<Rigidbody>();
         // Launch force scales with the accumulated charge; charge 15 gives 15 times the force of
         // charge 1.
-        rb.AddForce(transform.right * -force * charge * Time.deltaTime);
-        rb.AddForce(transform.up * upforce * charge * Time.deltaTime);
+        rb.AddForce(transform.right * -force * charge * Time.fixedDeltaTime);
+        rb.AddForce(transform.up * upforce * charge * Time.fixedDeltaTime);
 
         // Charge resets to 1, not 0, so a shot fired at once still has nonzero force.
         charge = 1;

@@ -80,7 +80,7 @@ public class PlayerControler : MonoBehaviour
 
             boostReady = false;
 
-            rb.AddForce(transform.right * Time.deltaTime * -BoostSpeed, ForceMode.Acceleration);
+            rb.AddForce(transform.right * Time.fixedDeltaTime * -BoostSpeed, ForceMode.Acceleration);
 
         }
 

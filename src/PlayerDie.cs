@@ -177,6 +177,8 @@ public class PlayerDie : MonoBehaviour
 
         {
 
+            used1 = used2 = used3 = used4 = false;
+
             SceneManager.LoadScene(0);
 
 

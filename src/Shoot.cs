@@ -92,9 +92,9 @@ public class Shoot : MonoBehaviour
         Rigidbody prb = instance.GetComponent<Rigidbody>();
 
         // Launch force scales linearly with charge along the boat's forward (-right) axis.
-        prb.AddForce(transform.right * -force * charge * Time.deltaTime);
+        prb.AddForce(transform.right * -force * charge * Time.fixedDeltaTime);
 
-        prb.AddForce(transform.up * upforce * charge * Time.deltaTime);
+        prb.AddForce(transform.up * upforce * charge * Time.fixedDeltaTime);
 
         // The next charge starts from 1.
         charge = 1;

@@ -38,7 +38,7 @@ public class floater : MonoBehaviour
         {
 
             // Clamped to 0..1, so lift never exceeds displacement times gravity.
-            float displacementMulti = Mathf.Clamp01(waveHeight - transform.position.y / depthBeforeSubmerged) * displacement;
+            float displacementMulti = Mathf.Clamp01((waveHeight - transform.position.y) / depthBeforeSubmerged) * displacement;
 
 
 

@@ -99,6 +99,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => Engine.step;
+        public static float fixedDeltaTime => Engine.step;
         public static float time => Engine.frame * Engine.step;
     }
 }

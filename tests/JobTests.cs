@@ -125,6 +125,7 @@ public class JobTests
     {
         Begin(4, "play", "join", "wait 6");
         var boat = Players()[0];
+        foreach (var f in boat.GetComponentsInChildren<floater>()) f.depthBeforeSubmerged = 2;
         var heights = new float[10];
         for (int i = 0; i < heights.Length; i++)
         {
@@ -317,6 +318,8 @@ public class JobTests
         Assert.Equal(1, Scene());
         Run("wait 0.2");
         Assert.Equal(0, Scene());
+        Run("play", "join");
+        Assert.Equal("player1", Players()[0].GetComponent<PlayerDie>().renderer.material.name);
     }
 
     [Fact]

@@ -51,8 +51,8 @@ public class BotShoot : MonoBehaviour
         GameObject flash = Instantiate(smoke, firepoint.position, firepoint.rotation);
 
         //Spawn The projectile
-        var gameObject = Instantiate(projectile, firepoint.position, firepoint.rotation);
-        var rb = gameObject.GetComponent<Rigidbody>();
+        var instance = Instantiate(projectile, firepoint.position, firepoint.rotation);
+        var rb = instance.GetComponent<Rigidbody>();
         // Launch force scales with the accumulated charge; charge 15 gives 15 times the force of
         // charge 1.
         rb.AddForce(transform.right * -force * charge * Time.fixedDeltaTime);

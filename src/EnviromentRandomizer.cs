@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class EnviromentRandomizer : MonoBehaviour
 {
-    private int randy;
+    private int weather;
 
     public Light sun;
 
@@ -13,22 +13,22 @@ public class EnviromentRandomizer : MonoBehaviour
     void Awake()
     {
         // Range(0, 3) gives 0, 1 or 2, one of three weather presets.
-        randy = Random.Range(0, 3);
+        weather = Random.Range(0, 3);
 
-        if(randy == 0)
+        if(weather == 0)
         {
             //Clear Sky
             sun.intensity = 2;
             // Changes to the skybox material asset itself, so they also apply in later scenes.
             skybox.SetFloat("_AtmosphereThickness", 0.5f);
             
-        }else if(randy == 1)
+        }else if(weather == 1)
         {
             //Rich Day
             sun.intensity = 1.75f;
             skybox.SetFloat("_AtmosphereThickness", 1f);
         }
-        else if (randy == 2)
+        else if (weather == 2)
         {
             //Thick Mist
             sun.intensity = 0.5f;
